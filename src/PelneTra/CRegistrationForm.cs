@@ -168,7 +168,7 @@ namespace PelneTra
             labelPassword.Text = m_DatabaseRef.Names[(int)Commen.eSTRING_NAMES.ADMIN_PASSWORD];
             labelEmail.Text = m_DatabaseRef.Names[(int)Commen.eSTRING_NAMES.USER_EMAIL];
 
-            if ((DataBase.LANGUAGE)m_DatabaseRef.getLanguagh() == DataBase.LANGUAGE.HEBREW)
+            if (m_DatabaseRef.getLanguagh() == DataBase.LangEnum.eHebrew)
             {
                 textBox1.TextAlign = HorizontalAlignment.Right;
                 labelPassword.TextAlign = ContentAlignment.BottomRight;

@@ -197,6 +197,7 @@ namespace PelneTra
         public DataBase(LangEnum Lang)
         {
             m_GlobalData.eLang = Lang;
+            initNames();
         }
         /// <summary>
         /// Shares the given object rather than copying it.

@@ -581,6 +581,7 @@ namespace PelneTra
             this.Controls.Add(this.m_groupBox);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "MainForm";
+            this.ShowInTaskbar = false;
             this.Text = "Pelnetra";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
@@ -1113,7 +1114,7 @@ namespace PelneTra
                 this.BackgroundImage = PelneTra.Properties.Resources.Water_lilies;
             }
 
-            if (m_DataBase.getLanguagh() == DataBase.Language.eHebrew)
+            if (m_DataBase.getLanguagh() == DataBase.LangEnum.eHebrew)
             {
                 label1.RightToLeft = RightToLeft.Yes;
             }
@@ -2292,6 +2293,7 @@ namespace PelneTra
             {
                 m_DataBase.setHwState(false, DataBase.HwType.eloopBk);
                 m_ComPortSelect.initConnection();
+                SetHwOkRadioButton(m_DataBase.Names[m_DataBase.isHwOk(DataBase.HwType.eloopBk) ? 147 : 148]);
             }
             else
             { 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using InTheHand.Net;
 using InTheHand.Net.Bluetooth;
-using InTheHand.Net.Bluetooth.AttributeIds;
 using InTheHand.Net.Sockets;
 using System.IO.Ports;
 using System.Net.Sockets;
