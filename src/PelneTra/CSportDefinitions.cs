@@ -157,8 +157,8 @@ namespace PelneTra
 
         private void buttonApply_Click(object sender, EventArgs e)
         {
-            DataBaseRef.setMinimumSpeed(m_usrIdx, (int)numericSpeed.Value);
-            DataBaseRef.setPedalingPerCupon(m_usrIdx, (int)numericPedaling.Value);
+            DataBaseRef.setMinimumSpeed(m_usrIdx, (int)SelectionTable.TimeSelect.shownValue(numericSpeed));
+            DataBaseRef.setPedalingPerCupon(m_usrIdx, (int)SelectionTable.TimeSelect.shownValue(numericPedaling));
             DataBaseRef.saveToFile();
             this.Hide();
         }

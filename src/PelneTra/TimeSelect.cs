@@ -81,6 +81,20 @@ namespace SelectionTable
             return (values != null && win < values.Length) ? values[win] : 0;
         }
 
+        /// <summary>
+        /// The value the box shows. Under Mono a box can keep its old value when the first edit is
+        /// typed into it, so the shown text is taken as the value.
+        /// </summary>
+        internal static decimal shownValue(NumericUpDown numeric)
+        {
+            decimal value;
+            if (decimal.TryParse(numeric.Text, out value))
+            {
+                numeric.Value = Math.Max(numeric.Minimum, Math.Min(value, numeric.Maximum));
+            }
+            return numeric.Value;
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -225,13 +239,13 @@ namespace SelectionTable
             // Sunday's row is copied to every other day.
             for (int day = 1; day < 7; day++)
             {
-                numericMinutes[day].Value = numericMinutes[0].Value;
+                numericMinutes[day].Value = shownValue(numericMinutes[0]);
                 for (int win = 0; win < 3; win++)
                 {
-                    numericStrtHr[day, win].Value = numericStrtHr[0, win].Value;
-                    numericStrtMin[day, win].Value = numericStrtMin[0, win].Value;
-                    numericEndHr[day, win].Value = numericEndHr[0, win].Value;
-                    numericEndMin[day, win].Value = numericEndMin[0, win].Value;
+                    numericStrtHr[day, win].Value = shownValue(numericStrtHr[0, win]);
+                    numericStrtMin[day, win].Value = shownValue(numericStrtMin[0, win]);
+                    numericEndHr[day, win].Value = shownValue(numericEndHr[0, win]);
+                    numericEndMin[day, win].Value = shownValue(numericEndMin[0, win]);
                 }
             }
         }
@@ -244,12 +258,12 @@ namespace SelectionTable
                 int[] strHr = new int[3], strtMin = new int[3], endHr = new int[3], endMin = new int[3];
                 for (int win = 0; win < 3; win++)
                 {
-                    strHr[win] = (int)numericStrtHr[day, win].Value;
-                    strtMin[win] = (int)numericStrtMin[day, win].Value;
-                    endHr[win] = (int)numericEndHr[day, win].Value;
-                    endMin[win] = (int)numericEndMin[day, win].Value;
+                    strHr[win] = (int)shownValue(numericStrtHr[day, win]);
+                    strtMin[win] = (int)shownValue(numericStrtMin[day, win]);
+                    endHr[win] = (int)shownValue(numericEndHr[day, win]);
+                    endMin[win] = (int)shownValue(numericEndMin[day, win]);
                 }
-                m_settingRef.DataBaseRef.SetDailyData((int)numericMinutes[day].Value, strHr, strtMin, endHr, endMin, day, (int)m_usrIdx);
+                m_settingRef.DataBaseRef.SetDailyData((int)shownValue(numericMinutes[day]), strHr, strtMin, endHr, endMin, day, (int)m_usrIdx);
             }
             m_settingRef.SaveDailyLimits(m_usrIdx);
             this.Close();

@@ -136,7 +136,7 @@ namespace PelneTra
         {
             for (int day = 0; day < 7; day++)
             {
-                DataBaseRef.SetDailyData((int)numericMinutes[day].Value, day, m_usrIdx);
+                DataBaseRef.SetDailyData((int)SelectionTable.TimeSelect.shownValue(numericMinutes[day]), day, m_usrIdx);
             }
             // Today's allowance takes the new value at once instead of at the next day.
             DataBaseRef.setNewDayUserlimits(m_usrIdx, true);

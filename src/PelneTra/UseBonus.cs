@@ -158,8 +158,8 @@ namespace PelneTra
         {
             // Coupons are added to the credit; the minutes raise the coupon time, kept in
             // milliseconds.
-            int cupponTime = DataBaseRef.getUserCupponTime((uint)m_usrIdx) + (int)numericTime.Value * 60000;
-            DataBaseRef.setUserCreditAndCupponTime((uint)m_usrIdx, (int)numericCuppons.Value, cupponTime);
+            int cupponTime = DataBaseRef.getUserCupponTime((uint)m_usrIdx) + (int)SelectionTable.TimeSelect.shownValue(numericTime) * 60000;
+            DataBaseRef.setUserCreditAndCupponTime((uint)m_usrIdx, (int)SelectionTable.TimeSelect.shownValue(numericCuppons), cupponTime);
             this.Hide();
         }
 

@@ -70,10 +70,9 @@ namespace PelneTra.Tests
                 {
                     if (form.GetType().Name.Contains("MessageBox"))
                     {
-                        foreach (Control control in form.Controls)
-                        {
-                            texts += control is Label ? control.Text : "";
-                        }
+                        // Mono's message box keeps its text in a field of its own.
+                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                        texts += text != null ? (string)text.GetValue(form) : "";
                         form.Close();
                         break;
                     }
