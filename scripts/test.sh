@@ -4,5 +4,8 @@ set -e
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 bash "$ROOT/scripts/setup.sh"
 export MONO_IOMAP=all
+# The serial shim lets the loop-back test open a pseudo-terminal as a serial port.
+gcc -shared -fPIC -O2 -o "$ROOT/stubs/serial/libptyserial.so" "$ROOT/stubs/serial/ptyserial.c" -ldl
+export LD_PRELOAD="$ROOT/stubs/serial/libptyserial.so"
 dotnet build "$ROOT/src/KeepAlive/KeepAlive.csproj"
 xvfb-run -a dotnet test "$ROOT/tests/PelneTra.Tests/PelneTra.Tests.csproj"
