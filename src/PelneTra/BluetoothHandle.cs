@@ -35,7 +35,11 @@ namespace BluetoothTester
                 m_client.Close();
                 m_client = null;
             }
+            connectBike();
+        }
 
+        private bool connectBike()
+        {
             foreach (BluetoothDeviceInfo device in new BluetoothClient().DiscoverDevices())
             {
                 BluetoothClient client = new BluetoothClient();
@@ -58,7 +62,7 @@ namespace BluetoothTester
                         m_readThread = new Thread(() => readLines(client, reader));
                         m_readThread.IsBackground = true;
                         m_readThread.Start();
-                        return;
+                        return true;
                     }
                 }
                 catch (Exception)
@@ -66,6 +70,7 @@ namespace BluetoothTester
                 }
                 client.Close();
             }
+            return false;
         }
 
         private void readLines(BluetoothClient client, StreamReader reader)
@@ -81,10 +86,19 @@ namespace BluetoothTester
             catch (Exception)
             {
             }
-            // A connection that ends, unless a newer probe replaced it, means the bike is gone.
+            // A connection that ends, unless a newer probe replaced it, means the bike is gone
+            // until it answers again.
             if (m_client == client)
             {
                 m_DataBaseRef.setHwState(false, DataBase.HwType.eBlueTooth);
+            }
+            while (m_client == client)
+            {
+                Thread.Sleep(2000);
+                if (m_client == client && connectBike())
+                {
+                    return;
+                }
             }
         }
 

@@ -26,12 +26,7 @@ namespace PelneTra
             closeConnection();
             try
             {
-                m_SerialPort = new SerialPort(m_DataBaseRef.getHwPortName(), 9600, Parity.None, 8, StopBits.One);
-                m_SerialPort.Handshake = Handshake.None;
-                m_SerialPort.ReadTimeout = 20;
-                m_SerialPort.WriteTimeout = 100;
-                m_SerialPort.Open();
-                m_DataBaseRef.setHwState(true, DataBase.HwType.eloopBk);
+                openPort(m_DataBaseRef.getHwPortName());
                 m_active = true;
                 m_probeThread = new Thread(probe);
                 m_probeThread.IsBackground = true;
@@ -67,9 +62,9 @@ namespace PelneTra
             DateTime prevTurn = DateTime.MinValue;
             DateTime lastReport = DateTime.MinValue;
 
-            try
+            while (m_active)
             {
-                while (m_active)
+                try
                 {
                     port.Write(probeByte, 0, 1);
                     bool echoed;
@@ -103,12 +98,46 @@ namespace PelneTra
                     }
                     Thread.Sleep(5);
                 }
+                catch (Exception)
+                {
+                    // The port went away: the sensor is not working until the port opens again.
+                    m_DataBaseRef.setHwState(false, DataBase.HwType.eloopBk);
+                    port.Close();
+                    port = reopen(port.PortName);
+                    prevTurn = lastTurn = DateTime.MinValue;
+                }
             }
-            catch (Exception)
+        }
+
+        /// <summary>
+        /// Opens the port (9600, 8N1) and marks the sensor working; throws when it cannot.
+        /// </summary>
+        private SerialPort openPort(string portName)
+        {
+            SerialPort port = new SerialPort(portName, 9600, Parity.None, 8, StopBits.One);
+            port.Handshake = Handshake.None;
+            port.ReadTimeout = 20;
+            port.WriteTimeout = 100;
+            port.Open();
+            m_SerialPort = port;
+            m_DataBaseRef.setHwState(true, DataBase.HwType.eloopBk);
+            return port;
+        }
+
+        private SerialPort reopen(string portName)
+        {
+            while (m_active)
             {
-                // The port went away: the sensor is no longer working.
-                m_DataBaseRef.setHwState(false, DataBase.HwType.eloopBk);
+                Thread.Sleep(2000);
+                try
+                {
+                    return openPort(portName);
+                }
+                catch (Exception)
+                {
+                }
             }
+            return m_SerialPort;
         }
 
         /// <summary>

@@ -73,11 +73,13 @@ def line_reader(fd):
 
 
 def pty_pair(link, far):
-    """A socat pty pair: PelneTra opens `link`, the stand-in uses `far`."""
+    """A socat pty pair: PelneTra opens `link`, the stand-in uses `far`. socat waits for the
+    program to open its side and ends when the program closes it, so each opening meets a fresh
+    device with nothing left over from the last one, like a real USB serial device."""
     for path in (link, far):
         if os.path.lexists(path):
             os.remove(path)
-    proc = subprocess.Popen(["socat", "pty,raw,echo=0,link=" + link, "pty,raw,echo=0,link=" + far])
+    proc = subprocess.Popen(["socat", "pty,raw,echo=0,link=" + far, "pty,raw,echo=0,wait-slave,link=" + link])
     while not (os.path.exists(link) and os.path.exists(far)):
         time.sleep(0.05)
     return proc
