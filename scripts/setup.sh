@@ -12,3 +12,13 @@ if [ -n "$missing" ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y $missing
 fi
+
+# The MySQL server the program syncs with: Debian's MariaDB with the program's schema.
+if ! mariadb-admin --silent ping >/dev/null 2>&1; then
+    service mariadb start
+    for i in $(seq 1 30); do
+        mariadb-admin --silent ping >/dev/null 2>&1 && break
+        sleep 1
+    done
+fi
+mariadb < "$(cd "$(dirname "$0")/.." && pwd)/src/PelneTra/Database/schema.sql"

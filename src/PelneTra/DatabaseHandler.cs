@@ -237,7 +237,7 @@ namespace PelneTra
              switch (stringArray[0])
             {
                 case "delete user":
-                    queryCmd = stringArray[3];
+                    queryCmd = stringArray[1];
                     break;
                 case "set User data":
                     queryCmd = stringArray[1];
