@@ -11,10 +11,9 @@ APP_DIR="$PROGRAM_FILES/PelneTra"
 # CommonApplicationData under Mono is /usr/share: the data file and the language folder live there.
 DATA_DIR="/usr/share/PelneTra"
 
-if [ ! -f "$OUT/PelneTra.exe" ] || [ ! -f "$KA_OUT/KeepAlive.exe" ]; then
-    dotnet build "$ROOT/src/PelneTra/PelneTra.csproj" -c Release
-    dotnet build "$ROOT/src/KeepAlive/KeepAlive.csproj" -c Release
-fi
+# MSBuild builds only what changed.
+dotnet build "$ROOT/src/PelneTra/PelneTra.csproj" -c Release -v q -nologo >/dev/null
+dotnet build "$ROOT/src/KeepAlive/KeepAlive.csproj" -c Release -v q -nologo >/dev/null
 mkdir -p "$APP_DIR"
 cp -a "$OUT"/. "$APP_DIR"/
 cp -a "$KA_OUT"/KeepAlive.exe* "$APP_DIR"/

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 
 namespace KeepAlive
@@ -17,8 +18,9 @@ namespace KeepAlive
                 (IntPtr.Size == 8 || !String.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432")))
                 ? "ProgramFiles(x86)" : "ProgramFiles");
 
-            // The same test time as MainForm's client side.
-            PipeHandle keepAlive = new PipeHandle(programFiles + "\\PelneTra\\PelneTra.exe", 15000);
+            // The same test time as MainForm's client side. Path.Combine gives the Windows path
+            // on Windows and one Mono can start the program from elsewhere.
+            PipeHandle keepAlive = new PipeHandle(Path.Combine(programFiles, "PelneTra", "PelneTra.exe"), 15000);
             Thread.Sleep(Timeout.Infinite);
         }
     }
