@@ -158,8 +158,12 @@ namespace PelneTra.Tests
             {
                 socat.Kill();
             }
-            // The port is gone: the sensor is no longer working.
+            // The port is gone: the sensor is no longer working, and after 3 s nobody pedals.
             Assert.True(waitFor(() => !db.isHwOk(DataBase.HwType.eloopBk)));
+            db.setMinimumSpeed(0, 10);
+            Thread.Sleep(3200);
+            bool belowMin = false;
+            Assert.False(loopBack.IsPaddelingExist(0, ref belowMin));
         }
 
         [Fact]
