@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using PelneTra;
@@ -20,7 +19,6 @@ namespace BluetoothTester
         public settingForm m_settingRef;
 
         private BluetoothClient m_client;
-        private Thread m_readThread;
         private DateTime m_LastReceiveTime = DateTime.Now;
         private int m_Speed;
 
@@ -59,9 +57,9 @@ namespace BluetoothTester
                         stream.ReadTimeout = Timeout.Infinite;
                         m_client = client;
                         m_DataBaseRef.setHwState(true, DataBase.HwType.eBlueTooth);
-                        m_readThread = new Thread(() => readLines(client, reader));
-                        m_readThread.IsBackground = true;
-                        m_readThread.Start();
+                        Thread readThread = new Thread(() => readLines(client, reader));
+                        readThread.IsBackground = true;
+                        readThread.Start();
                         return true;
                     }
                 }
