@@ -155,8 +155,8 @@ namespace KeepAlive
             {
                 Thread.Sleep(m_testTime);
                 int i = m_appToActivate.LastIndexOf("\\");
-                int j = m_appToActivate.IndexOf(".exe");
-                // The path must contain a backslash and ".exe". For "C:\Tools\App.exe": i=8, j=12,
+                int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                // The path must contain ".exe", in any case. For "C:\Tools\App.exe": i=8, j=12,
                 // Substring(9,3) gives "App".
                 string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
                 List<Process> myproc = getProc(m_processName);
@@ -192,13 +192,13 @@ namespace KeepAlive
             try
             {
                 int i = m_appToActivate.LastIndexOf("\\");
-                int j = m_appToActivate.IndexOf(".exe");
+                int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
                 string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
 
                 bool isConnected = false;
 
                 List<Process> myproc = getProc(m_processName);
-                // This list includes the current process itself.
+                // This list includes the current process itself, which the kill below skips.
                 List<Process> m_MyProc = getProc(Process.GetCurrentProcess().ProcessName);                
 
                 //select Active client/server connection
@@ -218,7 +218,8 @@ namespace KeepAlive
                 {
                     for (int count = 0; count < m_MyProc.Count; count++)
                     {
-                        m_MyProc[count].Kill();
+                        if (m_MyProc[count].Id != Process.GetCurrentProcess().Id)
+                            m_MyProc[count].Kill();
                     }
                 }
                 else
@@ -253,7 +254,11 @@ namespace KeepAlive
                             myProc.UseShellExecute = true;
                         }
 
-                        Process.Start(myProc);
+                        Process started = Process.Start(myProc);
+                        // The redirected output is read and dropped, so a full pipe never blocks
+                        // the child.
+                        if (myProc.RedirectStandardOutput)
+                            started.BeginOutputReadLine();
                     }
                 }
             }
@@ -269,7 +274,7 @@ namespace KeepAlive
             {
                 Thread.Sleep(m_testTime);
                 int i = m_appToActivate.LastIndexOf("\\");
-                int j = m_appToActivate.IndexOf(".exe");
+                int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
                 string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
                 List<Process> myproc = getProc(m_processName);
 
