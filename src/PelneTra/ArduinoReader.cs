@@ -203,7 +203,8 @@ namespace PelneTra
                     m_SerialPort.Handshake = Handshake.None;
                     m_SerialPort.Open();
 
-                    // Try to read from port
+                    // Try to read from port, with one subscription however often this runs
+                    m_SerialPort.DataReceived -= new SerialDataReceivedEventHandler(DataReceivedHandler);
                     m_SerialPort.DataReceived += new SerialDataReceivedEventHandler(DataReceivedHandler);
                     boSuccess = true; 
                 }

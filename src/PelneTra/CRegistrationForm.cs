@@ -228,8 +228,9 @@ namespace PelneTra
                     textBox1.Text = "";
                 }
             }
-            catch (Exception)
+            catch (Exception error)
             {
+                MessageBox.Show(error.ToString(), "!!!");
             }
         }
     }

@@ -41,7 +41,9 @@ namespace PelneTra
 
         IntPtr KeyboardHandler(int nCode, IntPtr wp, IntPtr lp)
         {
-            if (nCode >= 0)
+            // Only key presses (WM_KEYDOWN, WM_SYSKEYDOWN) count; the release of a key is passed
+            // on.
+            if (nCode >= 0 && (wp == (IntPtr)0x100 || wp == (IntPtr)0x104))
             {
                 KBDLLHOOKSTRUCT objKeyInfo =
                             new KBDLLHOOKSTRUCT();

@@ -850,14 +850,14 @@ namespace PelneTra
 
         private string GetCurrentWallpaper()
         {
-            RegistryKey registryKey;
             string currentWallpaper = "";
             try
             {
 
-                registryKey = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", false);
-                currentWallpaper = registryKey.GetValue("WallPaper").ToString();
-                registryKey.Close();
+                using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", false))
+                {
+                    currentWallpaper = registryKey.GetValue("WallPaper").ToString();
+                }
             }
             catch (Exception error)
             {
@@ -1449,11 +1449,12 @@ namespace PelneTra
                     int minutesLeft = totalTime / 60000;
                     int secondLeft = (totalTime - (minutesLeft * 60000)) / 1000;
 
-                    // NotifyIcon.Text allows at most 63 characters. A long user name or
-                    // translation makes the setter throw, which lands in the catch below.
-                    notifyIcon1.Text = "PelneTra" + m_DataBase.Names[122] + m_DataBase.getUserName((uint)m_SelectedIndex);
-                    notifyIcon1.Text += "," + m_DataBase.Names[74] + ":" + minutesLeft.ToString() + "::" + secondLeft.ToString();
-                    notifyIcon1.Text += "," + m_DataBase.Names[73] + ":" + m_DataBase.getUserCredit((uint)m_SelectedIndex).ToString();
+                    // NotifyIcon.Text allows at most 63 characters, so a longer text (a long user
+                    // name or translation) is cut to that length.
+                    string trayText = "PelneTra" + m_DataBase.Names[122] + m_DataBase.getUserName((uint)m_SelectedIndex);
+                    trayText += "," + m_DataBase.Names[74] + ":" + minutesLeft.ToString() + "::" + secondLeft.ToString();
+                    trayText += "," + m_DataBase.Names[73] + ":" + m_DataBase.getUserCredit((uint)m_SelectedIndex).ToString();
+                    notifyIcon1.Text = trayText.Length > 63 ? trayText.Substring(0, 63) : trayText;
 
                 }
                 else if (!m_DataBase.SettingActive && !m_DataBase.DebugMode && !m_disableOnTop)
@@ -1762,8 +1763,8 @@ namespace PelneTra
             {
                 // This is a guard against a tick that fires while more than five minutes remain.
                 // It only logs and returns, so the timer keeps its current interval and fires
-                // again.
-                if (m_DataBase.getUserPotetialTime((uint)m_SelectedIndex) > 300_000)
+                // again. A homework session is timed from the coupon value, not the user's time.
+                if (m_MinimizeType != MinimizeType.MINIMIZE_HOMEORK && m_DataBase.getUserPotetialTime((uint)m_SelectedIndex) > 300_000)
                 {
                     m_DataBase.handleException("Notification of end time was received to early !!, interval = " + CreditClock.Interval.ToString() + '\n');
                     return;
@@ -2080,9 +2081,10 @@ namespace PelneTra
             // Caching is disabled so that a stored earlier answer is never compared with the local
             // clock.
             request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             if (response.StatusCode == HttpStatusCode.OK)
             {
+                // Disposing the response closes this stream too.
                 StreamReader stream = new StreamReader(response.GetResponseStream());
                 string html = stream.ReadToEnd();//<timestamp time="1395772696469995" delay="1395772696469995"/>
                 // This takes the value of the time attribute, which the next line treats as
@@ -2125,6 +2127,9 @@ namespace PelneTra
             currTime = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
             timeToCheck = dateTime.Hour * 60 + dateTime.Minute;
             deltaTime = currTime - timeToCheck;
+            // Across midnight 00:10 against 23:50 is 20 minutes, not almost a day.
+            if (deltaTime > 720) deltaTime -= 1440;
+            if (deltaTime < -720) deltaTime += 1440;
             if ((deltaTime > 30) || (deltaTime < -30))
             {
                 retVal = true;
@@ -2139,7 +2144,7 @@ namespace PelneTra
             {
                 if (m_AdminSettingReq)
                 {
-                    dispalySettingWin();
+                    SettingButt_Click(sender, e);
                 }
                 else
                 {

@@ -126,6 +126,7 @@ namespace PelneTra
             // Changing this text raises textBoxSysEmail_TextChanged, which enables the e-mail
             // button.
             textBoxSysEmail.Text = DataBaseRef.getSystemEmail();
+            numericCupponsPaddle.Value = Math.Min(DataBaseRef.getPedalingPerCupon(comboBoxUsers.SelectedIndex), numericCupponsPaddle.Maximum);
         }
         
         private void updateCurrentUserFields()
@@ -160,13 +161,20 @@ namespace PelneTra
             // Stored coupon value is the minutes from the box times 60000, e.g. 5 becomes 300000.
             // The box maximum of 1000 gives 60,000,000, which fits in a uint.
             DataBaseRef.setCupVal(60000u * decimal.ToUInt32(numericCupponsVal.Value));
-            // The button stays disabled until one of the coupon boxes raises ValueChanged.
+            // The pedalling per coupon is the selected user's, as in Sport definitions.
+            DataBaseRef.setPedalingPerCupon(comboBoxUsers.SelectedIndex, (int)SelectionTable.TimeSelect.shownValue(numericCupponsPaddle));
+            // The button stays disabled until one of the coupon boxes or the server name changes.
             buttonGnrlSettings.Enabled = false;
             DataBaseRef.saveToFile();
             m_sqlClientRef.updateAllGlobalData(DataBaseRef.getSystemEmail(), true);
         }
 
         private void numericCupponsVal_ValueChanged(object sender, EventArgs e)
+        {
+            buttonGnrlSettings.Enabled = true;
+        }
+
+        private void textBoxServer_TextChanged(object sender, EventArgs e)
         {
             buttonGnrlSettings.Enabled = true;
         }
@@ -190,8 +198,10 @@ namespace PelneTra
             using (DirectoryEntry root = new DirectoryEntry("WinNT:"))
             {
                 foreach (DirectoryEntry workgroup in root.Children)
+                using (workgroup)
                 {
                     foreach (DirectoryEntry comp in workgroup.Children)
+                    using (comp)
                     {
                         if (comp.Name != "Schema")
                             computerlist.Add(comp.Name);
@@ -428,12 +438,12 @@ namespace PelneTra
                                   + DataBaseRef.Names[124]);
                   DataBaseRef.RemoveUser(comboBoxUsers.SelectedIndex);
                   DataBaseRef.saveToFile();
-                  // Refresh only repaints. The items are rebuilt on the next MouseUp or committed
-                  // selection.
-                  comboBoxUsers.Refresh();
+                  // The items are rebuilt without the removed user.
+                  updateComboBoxs(comboBoxUsers);
                   comboBoxUsers.SelectedIndex = 0;
                   textBoxUserPass.Text = DataBaseRef.getUserPassword(0);
                   textBoxUserEmail.Text = DataBaseRef.getUserEmail(0);
+                  updateNumeric();
             }
         }
 
@@ -806,6 +816,7 @@ namespace PelneTra
             this.textBoxServer.Size = new System.Drawing.Size(150, 22);
             this.textBoxServer.TabIndex = 125;
             this.textBoxServer.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            this.textBoxServer.TextChanged += new System.EventHandler(this.textBoxServer_TextChanged);
             // 
             // radioButtonNoRep
             // 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using static PelneTra.Tests.UiHelper;
@@ -6,7 +7,8 @@ using static PelneTra.Tests.UiHelper;
 namespace PelneTra.Tests
 {
     /// <summary>
-    /// The Users tab's dialogs, created and shown as settingForm does, pressed with PerformClick.
+    /// The settings window and the Users tab's dialogs, created and shown as settingForm does,
+    /// pressed with PerformClick.
     /// </summary>
     public class SettingsDialogTests : IDisposable
     {
@@ -80,6 +82,47 @@ namespace PelneTra.Tests
             Assert.Equal("abcd", db.getUserPassword(1));
             Assert.Equal(2, db.getNumUsers());
             Assert.NotEqual("", settings.errorProvider1.GetError(Field<TextBox>(dialog, "textBoxName")));
+        }
+
+        [Fact]
+        public void GeneralSettingsStoreTheServerAndThePedallingPerCoupon()
+        {
+            settings.m_sqlClientRef = new CsqlClient { m_dataBaseRef = db };
+            settings.Show();
+            Field<TabControl>(settings, "tabControl1").SelectedIndex = 1;
+            Button apply = Field<Button>(settings, "buttonGnrlSettings");
+            Assert.False(apply.Enabled);
+
+            // The server name alone enables Apply.
+            Field<TextBox>(settings, "textBoxServer").Text = "127.0.0.1";
+            Assert.True(apply.Enabled);
+            Field<NumericUpDown>(settings, "numericCupponsPaddle").Value = 500;
+            apply.PerformClick();
+
+            DataBase loaded = db.Reload();
+            Assert.Equal("127.0.0.1", loaded.getServerName());
+            Assert.Equal(500, loaded.getPedalingPerCupon(0));
+            settings.Hide();
+            settings.Show();
+            Assert.Equal(500, Field<NumericUpDown>(settings, "numericCupponsPaddle").Value);
+        }
+
+        [Fact]
+        public void RemoveUserTakesItOffTheListAndKeepsTheOthersSyncedData()
+        {
+            db.AddUser("Noa", "pass1", "noa@mail.example", false);
+            // Noa's last merge with the server: credit 5.
+            db.handleSqlUpdate(2, 5, 3);
+            db.setUpdtedData(2);
+            settings.Show();
+            ComboBox users = Field<ComboBox>(settings, "comboBoxUsers");
+            users.SelectedIndex = 1;
+            Answering(() => Field<Button>(settings, "buttonRemoveUsr").PerformClick());
+
+            Assert.Equal(new object[] { "Admin", "Noa" }, users.Items.Cast<object>().ToArray());
+            // The next merge for Noa, now at index 1, applies her own staged data.
+            db.setUpdtedData(1);
+            Assert.Equal(5, db.getUserCredit(1));
         }
 
         [Fact]
