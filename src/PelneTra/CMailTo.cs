@@ -10,7 +10,7 @@ namespace PelneTra
     {
         /// <summary>
         /// Sends one message synchronously, so the calling thread blocks until the server answers
-        /// or the timeout expires.
+        /// or the timeout expires. A failed send throws to the caller.
         /// </summary>
         public void sendMsg(ClientData Data)
         {
@@ -43,9 +43,10 @@ namespace PelneTra
             {
                 client.Send(message);
             }
-            catch (Exception)
+            finally
             {
-                
+                message.Dispose();
+                client.Dispose();
             }
         }
     }

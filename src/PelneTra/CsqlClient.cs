@@ -7,7 +7,6 @@ using PelneTra;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using MySql.Data.MySqlClient;
 
 namespace PelneTra
 {
@@ -29,7 +28,7 @@ namespace PelneTra
         public DataBase m_dataBaseRef;
         public settingForm     m_settingFormRef;
         bool m_IsConnected = false;
-        bool initialUpdate = false;
+        int initialUpdate = 0;
         public Server m_server;
 
         bool m_sqlTreadActive = false;
@@ -49,23 +48,8 @@ namespace PelneTra
         }
         public string findName(string cmnd)
         {
-            string sqlLastArgPatt = "VALUES (";
-            int idx = cmnd.LastIndexOf(sqlLastArgPatt);
-            string iname = cmnd.Substring(idx + sqlLastArgPatt.Length, cmnd.Length - idx - sqlLastArgPatt.Length);
-            idx = iname.IndexOf(",");
-            sqlLastArgPatt = ",";
-            iname = iname.Substring(idx + sqlLastArgPatt.Length, iname.Length - idx - sqlLastArgPatt.Length);
-            iname = iname.Substring(1, iname.IndexOf(",") - sqlLastArgPatt.Length - 1);
-            return iname;
-        }
-
-        private static String sqlEscape(String value)
-        {
-            if (value == null)
-            {
-                return "";
-            }
-            return MySqlHelper.EscapeString(value);
+            // "set User data%<email>%<UD_Email>%<UD_Name>%...": the name is the fourth field.
+            return cmnd.Split('%')[3];
         }
 
         public void ProposeUpdateAllUserData(String usrEmail, String usrName)
@@ -108,11 +92,8 @@ namespace PelneTra
             String kk = "";
             try
             {
-                kk = cmd + Email + "%"
-                        + "DELETE FROM usrlimits WHERE DD_Name = \"" + sqlEscape(Name) + "\" AND DD_Email = \"" + sqlEscape(Email) + "\"";
-                m_sqlReqQueue.Enqueue(kk);
-                kk = cmd + Email + "%"
-                        + "DELETE FROM userData WHERE UD_Name = \"" + sqlEscape(Name) + "\" AND UD_Email = \"" + sqlEscape(Email) + "\"";
+                // The server deletes the user's limits and data rows.
+                kk = cmd + Email + "%" + Email + "%" + Name;
                 m_sqlReqQueue.Enqueue(kk);
             }
             catch (Exception exp)
@@ -149,12 +130,9 @@ namespace PelneTra
                 {
                     licNum = Email;
                 }
-                kk +=
-                    "INSERT INTO  globalData (Email,updateCunter,userSwVersion,Serial) VALUES (\"" + sqlEscape(Email) + "\"," 
-                    + updateCunter.ToString()  + ",\"" + sqlEscape(m_dataBaseRef.getVersion()) +"\",\"" + sqlEscape(licNum) + "\")"
-                    + " ON DUPLICATE KEY UPDATE Serial         = IF(" + updateCunter.ToString() + " > updateCunter,\"" + sqlEscape(m_dataBaseRef.getLicense()) + "\",Serial)" +
-                    ",userSwVersion  = IF(" + updateCunter.ToString() + " > updateCunter,\"" + sqlEscape(m_dataBaseRef.getVersion()) + "\",userSwVersion)" +
-                    ",updateCunter   = IF(" + updateCunter.ToString() + " > updateCunter," + updateCunter.ToString() + ",updateCunter)";
+                // Email, updateCunter, userSwVersion and Serial; the server inserts the row, or
+                // updates it when this counter is newer.
+                kk += Email + "%" + updateCunter.ToString() + "%" + m_dataBaseRef.getVersion() + "%" + licNum;
                 m_sqlReqQueue.Enqueue(kk);
             }
             catch (Exception exp)
@@ -203,7 +181,7 @@ namespace PelneTra
                 {
                     String reqString = buildInserIntoUserDataStaring(m_dataBaseRef.getUserEmail(i), m_dataBaseRef.getUserName(i), 
                             m_dataBaseRef.getUserCredit(i), m_dataBaseRef.getUserPass(i), 1);
-                    initialUpdate = true;
+                    initialUpdate++;
                     m_sqlReqQueue.Enqueue(reqString);
                 }
             }
@@ -238,6 +216,7 @@ namespace PelneTra
             if (m_sqlTreadActive == false)
             {
                 m_clientThread = new Thread(this.SqlUpdateTask);
+                m_clientThread.IsBackground = true;
                 m_clientThread.Start(updateString);
                 m_sqlTreadActive = true;
             }
@@ -254,7 +233,6 @@ namespace PelneTra
             {
                 m_IsConnected = false;
                 m_NoNewReqCounter = 0;
-                m_sqlReqQueue.Clear();
                 m_server.Init();
                 while (looper)
                 {
@@ -290,9 +268,9 @@ namespace PelneTra
                             }
                         }
 
-                        if(cmdString.Contains("INSERT INTO  userData"))
+                        if(cmdString.StartsWith("set User data%"))
                         {
-                            if (initialUpdate == false)
+                            if (initialUpdate == 0)
                             {
                                 String name = findName(cmdString);
                                 int id = m_dataBaseRef.getUserIdx(name);
@@ -304,7 +282,7 @@ namespace PelneTra
                             }
                             else
                             {
-                                initialUpdate = false;
+                                initialUpdate--;
                             }
                         }
                         if ((retString != "Fail") && (retString != ""))
@@ -332,7 +310,7 @@ namespace PelneTra
             {
                 exp.ToString();
                 m_dataBaseRef.setOnline(false);
-                m_sqlReqQueue.Clear();
+                // The requests still queued are kept for the thread started below.
                 Thread.Sleep(15000);
                 m_sqlTreadActive = false;
                 sendDataTask("sqlTask");
@@ -498,16 +476,10 @@ namespace PelneTra
         public String buildInserIntoUserDataStaring(String UD_Email, String UD_Name, int Credit, String Password,uint UD_updateCnt)
         {
             String cmd = "set User data%" + UD_Email + "%";
+            // The server inserts the row, or updates it when this UD_updateCnt is newer.
             String msg =   cmd + 
-                "INSERT INTO  userData (UD_Email,UD_Name,Credit,Password,UD_updateCnt) VALUES (\"" +
-                            sqlEscape(UD_Email) + "\",\"" + sqlEscape(UD_Name) + "\"," + Credit.ToString() + ",\"" + sqlEscape(Password) + "\"," +
-                            UD_updateCnt.ToString() + ")" +
-                            " ON DUPLICATE KEY UPDATE Credit  = IF(" + UD_updateCnt.ToString() + " > UD_updateCnt," +
-                            Credit.ToString() + ",Credit)" +
-                            ",Password  = IF(" + UD_updateCnt.ToString() + " > UD_updateCnt,\"" +
-                            sqlEscape(Password) + "\",Password)" +
-                            ",UD_updateCnt  = IF(" + UD_updateCnt.ToString() + " > UD_updateCnt," +
-                            UD_updateCnt.ToString() + ",UD_updateCnt)";
+                            UD_Email + "%" + UD_Name + "%" + Credit.ToString() + "%" + Password + "%" +
+                            UD_updateCnt.ToString();
             return msg;
         }
     }

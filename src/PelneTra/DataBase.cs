@@ -850,7 +850,7 @@ namespace PelneTra
             )
         {
             bool retVal = true;
-            Regex r = new Regex("^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9._-]+.[a-zA-Z]$");
+            Regex r = new Regex("^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9._-]+\\.[a-zA-Z]{2,}$");
 
             if (errorProvider != null && buttn != null)
             {
@@ -933,8 +933,8 @@ namespace PelneTra
 
         /// <summary>
         /// Index 0 is the admin and cannot be removed. The user is deleted on the server before the
-        /// local list shrinks. Later users in UserData move down one slot, so indexes held
-        /// elsewhere shift too.
+        /// local list shrinks. Later users move down one slot in all three parallel arrays, so
+        /// indexes held elsewhere shift too.
         /// </summary>
         public void RemoveUser(int usrIdx)
         {
@@ -949,6 +949,8 @@ namespace PelneTra
             for (i = usrIdx; i < m_GlobalData.NumUsers; i++)
             {
                 m_GlobalData.UserData[i] = m_GlobalData.UserData[i + 1];
+                m_GlobalData.updatedUserData[i] = m_GlobalData.updatedUserData[i + 1];
+                m_GlobalData.SyncUserData[i] = m_GlobalData.SyncUserData[i + 1];
             }
 
             if (null != DatabaseEvent)
@@ -1452,9 +1454,8 @@ namespace PelneTra
         }
 
         /// <summary>
-        /// Returns false only when reading threw. In that case the data has been replaced by a
-        /// fresh database with default admin credentials. A missing file is not an error here: it
-        /// opens the registration dialog, so m_RegistrationFormRef must be set first.
+        /// Returns false only when reading threw. A missing file is not an error here. Both open the
+        /// registration dialog, so m_RegistrationFormRef must be set first.
         /// </summary>
         public bool loadFromFile()
         {
@@ -1561,9 +1562,10 @@ namespace PelneTra
                     fs.Close();
                 }
                 retVal = false;
-                // Any read error, including a truncated file, discards the loaded state and writes
-                // a new database over the file.
-                startNewDataBase("Admin", "Admin", "email@email.com");
+                // Any read error, including a truncated file, opens the registration dialog as a
+                // missing file does, and the new admin's database is written over the file.
+                initNames();
+                m_RegistrationFormRef.ShowDialog();
             }
 
             return retVal;

@@ -68,6 +68,7 @@ namespace PelneTra
             String retVal = "";
              string queryCmd = "SELECT SerType from SerialData WHERE Serial = @serial";
             m_MySqlSerialConnection.Open();
+            try
             {
                 MySqlCommand cmd = new MySqlCommand(queryCmd, m_MySqlSerialConnection);
                 cmd.Parameters.AddWithValue("@serial", stringArray[1]);
@@ -94,7 +95,10 @@ namespace PelneTra
                 }
                 rdr.Close();
             }
-            m_MySqlSerialConnection.Close();
+            finally
+            {
+                m_MySqlSerialConnection.Close();
+            }
             return retVal;
         }
         public String getUserData(String[] stringArray)
@@ -103,7 +107,7 @@ namespace PelneTra
             String queryCmd = "SELECT * from userData WHERE UD_Email = @email"; ;
             MySqlCommand cmd = new MySqlCommand(queryCmd, m_MySqlConnection);
             cmd.Parameters.AddWithValue("@email", stringArray[1]);
-            MySqlDataReader rdr = cmd.ExecuteReader();
+            using (MySqlDataReader rdr = cmd.ExecuteReader())
             if (m_isConnected == true)
             {
                 while (rdr.Read())
@@ -133,7 +137,7 @@ namespace PelneTra
             String queryCmd = "SELECT * from usrlimits WHERE DD_Email = @email";
             MySqlCommand cmd = new MySqlCommand(queryCmd, m_MySqlConnection);
             cmd.Parameters.AddWithValue("@email", stringArray[1]);
-            MySqlDataReader rdr = cmd.ExecuteReader();
+            using (MySqlDataReader rdr = cmd.ExecuteReader())
             if (m_isConnected == true)
             {
                 while (rdr.Read())
@@ -166,7 +170,7 @@ namespace PelneTra
              cmd.Parameters.AddWithValue("@email", stringArray[1]);
              cmd.Parameters.AddWithValue("@name", stringArray[2]);
              cmd.Parameters.AddWithValue("@day", stringArray[3]);
-             MySqlDataReader rdr = cmd.ExecuteReader();
+             using (MySqlDataReader rdr = cmd.ExecuteReader())
              if (m_isConnected == true)
              {
                  while (rdr.Read())
@@ -196,7 +200,7 @@ namespace PelneTra
             String queryCmd = "SELECT * from  globalData WHERE Email = @email";
              MySqlCommand cmd = new MySqlCommand(queryCmd, m_MySqlConnection);
              cmd.Parameters.AddWithValue("@email", stringArray[1]);
-             MySqlDataReader rdr = cmd.ExecuteReader();
+             using (MySqlDataReader rdr = cmd.ExecuteReader())
              if (m_isConnected == true)
              {
                  while (rdr.Read())
@@ -234,35 +238,47 @@ namespace PelneTra
             String retVal = "";
             String queryCmd = "";
 
+             // The request carries values only (@p1, @p2, ... in the order of its fields); the
+             // statements are the server's own.
              switch (stringArray[0])
             {
                 case "delete user":
-                    queryCmd = stringArray[1];
+                    queryCmd = "DELETE FROM usrlimits WHERE DD_Name = @p2 AND DD_Email = @p1;" +
+                               "DELETE FROM userData WHERE UD_Name = @p2 AND UD_Email = @p1";
                     break;
                 case "set User data":
-                    queryCmd = stringArray[1];
+                case "set User data missing fields":
+                    queryCmd = "INSERT INTO  userData (UD_Email,UD_Name,Credit,Password,UD_updateCnt) VALUES (@p1,@p2,@p3,@p4,@p5)" +
+                               " ON DUPLICATE KEY UPDATE Credit  = IF(@p5 > UD_updateCnt,@p3,Credit)" +
+                               ",Password  = IF(@p5 > UD_updateCnt,@p4,Password)" +
+                               ",UD_updateCnt  = IF(@p5 > UD_updateCnt,@p5,UD_updateCnt)";
                     break;
                 case "set data daily data":
-                    queryCmd = stringArray[1];
-                    break;
-                case "set User data missing fields":
-                    queryCmd = stringArray[1];
                     break;
                 case "set data global Data":
-                    queryCmd = stringArray[1];
-                    break;
                 case "set data global Data missing fields":
-                    queryCmd = stringArray[1];
+                    queryCmd = "INSERT INTO  globalData (Email,updateCunter,userSwVersion,Serial) VALUES (@p1,@p2,@p3,@p4)" +
+                               " ON DUPLICATE KEY UPDATE Serial         = IF(@p2 > updateCunter,@p4,Serial)" +
+                               ",userSwVersion  = IF(@p2 > updateCunter,@p3,userSwVersion)" +
+                               ",updateCunter   = IF(@p2 > updateCunter,@p2,updateCunter)";
                     break;
             }
          try
          {
-            if (m_isConnected == true)
+            if (m_isConnected == true && queryCmd != "")
             {
                 MySqlCommand sqlCmd = new MySqlCommand();
                 sqlCmd.CommandText = queryCmd; //Set the SQL
                 sqlCmd.Connection = m_MySqlConnection;        //Associate with the connection
+                for (int i = 1; i < stringArray.Length; i++)
+                {
+                    sqlCmd.Parameters.AddWithValue("@p" + i, stringArray[i]);
+                }
                 sqlCmd.ExecuteNonQuery();  //Execute the command
+            }
+            else
+            {
+                retVal = "Fail";
             }
          }
          catch(Exception exp)

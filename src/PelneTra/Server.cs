@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Security;
 using System.Net.Mail;
 using System.Threading;
+using System.IO;
 
 namespace PelneTra
 {
@@ -22,6 +23,7 @@ namespace PelneTra
             m_DatabaseHandler = new DatabaseHandler(dataBaseRef);
             m_dataBaseRef = dataBaseRef;
             m_mailThread = new Thread(this.sendMailMsg);
+            m_mailThread.IsBackground = true;
             m_mailThread.Start();
         }
 
@@ -54,6 +56,8 @@ namespace PelneTra
                         DialogResult result = MessageBox.Show("Mail delivery failed", "Do you want to retry?", MessageBoxButtons.YesNo);
                         if ( result == DialogResult.Yes)
                             m_mailQueue.Enqueue(msg);
+                        else
+                            msg.Dispose();
                     }
                 }
                 Thread.Sleep(1000);
@@ -82,6 +86,7 @@ namespace PelneTra
 				
 				case "disconnect database":
 					m_DatabaseHandler.disconnect();
+					output = "disconnected";
 					break;
 					
 				case "request Serial type": 
@@ -150,10 +155,12 @@ namespace PelneTra
             {
                 lock (thisLock)
                 {
+                    // Only files in the program's data folder are attached.
+                    string dataFolder = Path.GetDirectoryName(Path.GetFullPath(m_dataBaseRef.getFullFileName())) + Path.DirectorySeparatorChar;
                     for (int i = 5; i < input.Length; i++)
                     {
                         filePath = input[i];
-                        if (filePath != null)
+                        if (filePath != null && Path.GetFullPath(filePath).StartsWith(dataFolder, StringComparison.Ordinal))
                             msg.Attachments.Add(new Attachment(filePath));
                     }
                 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace PelneTra.Tests
@@ -35,6 +37,17 @@ namespace PelneTra.Tests
             Assert.Equal(45, dana.dailyData[2].MinPerDay);
             Assert.Equal(new[] { 8, 30, 9, 15 }, new[] { dana.dailyData[2].StrtHr[0], dana.dailyData[2].StrtMin[0], dana.dailyData[2].EndHr[0], dana.dailyData[2].EndMin[0] });
             Assert.Equal("1234", loaded.getUserPassword(0));
+
+            // A file cut short asks for a new admin, as a missing file does.
+            File.WriteAllBytes(db.getFullFileName(), File.ReadAllBytes(db.getFullFileName()).Take(200).ToArray());
+            TestDataBase cut = new TestDataBase(db.Folder);
+            CRegistrationForm registration = new CRegistrationForm { m_DatabaseRef = cut };
+            bool asked = false;
+            registration.Shown += (s, e) => { asked = true; registration.Close(); };
+            cut.m_RegistrationFormRef = registration;
+            Assert.False(cut.Init());
+            Assert.True(asked);
+            Assert.NotEqual("Admin", cut.getUserPassword(0));
         }
 
         [Fact]

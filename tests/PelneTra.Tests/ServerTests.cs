@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Mail;
 using System.Reflection;
@@ -24,13 +25,20 @@ namespace PelneTra.Tests
             db.setServerName("127.0.0.1");
             db.setSystemEmail(email);
             server = new Server(db);
-            // The mail thread would send what the tests queue; the tests read the queue instead.
-            ((Thread)typeof(Server).GetField("m_mailThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server)).Abort();
+            stopMailThread(server);
             server.Init();
             client = new CsqlClient { m_dataBaseRef = db, m_server = server };
             CsqlClient.m_sqlReqQueue.Clear();
             Server.m_mailQueue.Clear();
             Assert.Equal("connected", server.HandleClientComm("connect database"));
+        }
+
+        /// <summary>
+        /// The mail thread would send what the tests queue; the tests read the queue instead.
+        /// </summary>
+        private static void stopMailThread(Server server)
+        {
+            ((Thread)typeof(Server).GetField("m_mailThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server)).Abort();
         }
 
         public void Dispose()
@@ -75,6 +83,12 @@ namespace PelneTra.Tests
             client.deleteUser(email, "Dana");
             Assert.Equal("", sendQueued());
             Assert.DoesNotContain("UD_Name=Dana", definitions());
+
+            // Read while Init has marked the connection as not connected: nothing, and no reader
+            // is left open on the connection.
+            server.Init();
+            Assert.Equal("", definitions());
+            Assert.Equal("", definitions());
         }
 
         [Fact]
@@ -95,6 +109,51 @@ namespace PelneTra.Tests
             other.setLicense(serial);
             otherClient.updateAllGlobalData("other" + email, true);
             Assert.Equal("LicenseNumber=Invalid", sendQueued());
+        }
+
+        /// <summary>
+        /// A Server that never answers: the SQL thread that calls it stops there.
+        /// </summary>
+        private class ParkedServer : Server
+        {
+            public readonly ManualResetEvent Parked = new ManualResetEvent(false);
+
+            public ParkedServer(DataBase db) : base(db)
+            {
+            }
+
+            public override string HandleClientComm(string inputStr)
+            {
+                Parked.Set();
+                Thread.Sleep(Timeout.Infinite);
+                return "";
+            }
+        }
+
+        [Fact]
+        public void InitSendsTheStartupRequestsOnceTheServerIsReached()
+        {
+            // The server cannot be reached when the program starts, and can a little later.
+            db.setServerName("nowhere.invalid");
+            CsqlClient started = new CsqlClient { m_dataBaseRef = db };
+            started.Init();
+            stopMailThread(started.m_server);
+            Thread.Sleep(2000);
+            db.setServerName("127.0.0.1");
+
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!definitions().Contains("Email=" + email + ",updateCunter=1,") && watch.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.Contains("Email=" + email + ",updateCunter=1,", definitions());
+
+            // The SQL thread is parked, so it takes nothing more from the shared queue.
+            ParkedServer parked = new ParkedServer(db);
+            stopMailThread(parked);
+            started.m_server = parked;
+            CsqlClient.m_sqlReqQueue.Enqueue("park");
+            Assert.True(parked.Parked.WaitOne(10000));
         }
 
         [Fact]
@@ -140,14 +199,17 @@ namespace PelneTra.Tests
         {
             string report = Path.Combine(db.Folder, "Dana SingleUserReport.htm");
             File.WriteAllText(report, "<html>report</html>");
+            // A file outside the program's data folder is not attached.
+            string other = Path.GetTempFileName();
 
-            Assert.Equal("send OK", server.HandleClientComm("send mail%admin@mail.example%Admin%Usage Report%line one,line two%" + report));
+            Assert.Equal("send OK", server.HandleClientComm("send mail%admin@mail.example%Admin%Usage Report%line one,line two%" + report + "%" + other));
 
             MailMessage message = (MailMessage)Server.m_mailQueue.Dequeue();
             Assert.Equal("admin@mail.example", message.To[0].Address);
             Assert.Equal("Usage Report", message.Subject);
             Assert.Equal("line one\nline two", message.Body);
             Assert.Equal("Dana SingleUserReport.htm", message.Attachments[0].Name);
+            Assert.Single(message.Attachments);
         }
     }
 }
