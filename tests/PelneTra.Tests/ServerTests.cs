@@ -34,11 +34,15 @@ namespace PelneTra.Tests
         }
 
         /// <summary>
-        /// The mail thread would send what the tests queue; the tests read the queue instead.
+        /// The mail thread would send what the tests queue; the tests read the queue instead. It is
+        /// stopped once it sleeps in its loop: stopped while it builds its SmtpClient, it ends the
+        /// test run with another exception.
         /// </summary>
         private static void stopMailThread(Server server)
         {
-            ((Thread)typeof(Server).GetField("m_mailThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server)).Abort();
+            Thread mail = (Thread)typeof(Server).GetField("m_mailThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+            SpinWait.SpinUntil(() => (mail.ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0, 5000);
+            mail.Abort();
         }
 
         public void Dispose()
