@@ -1,6 +1,4 @@
 using System;
-
-using System;
 using System.Runtime.InteropServices;
 
 namespace NIDAQmx
