@@ -89,12 +89,12 @@ namespace PelneTra
         public virtual void deleteUser(String Email, String Name, bool connectToDb = true)
         {
             String cmd = "delete user%";
-            String kk = "";
+            String request = "";
             try
             {
                 // The server deletes the user's limits and data rows.
-                kk = cmd + Email + "%" + Email + "%" + Name;
-                m_sqlReqQueue.Enqueue(kk);
+                request = cmd + Email + "%" + Email + "%" + Name;
+                m_sqlReqQueue.Enqueue(request);
             }
             catch (Exception exp)
             {
@@ -107,7 +107,7 @@ namespace PelneTra
         public void updateAllGlobalData(String Email, Boolean forceUpdate = false)
         {
             String cmd = "set data global Data%";
-            String kk = "";
+            String request = "";
             uint updateCunter = 0;
             if ((m_clientThread != null) && (m_clientThread.IsAlive == false))
             {
@@ -124,7 +124,7 @@ namespace PelneTra
                 {
                     updateCunter = m_dataBaseRef.getUpdateCunter();
                 }
-                kk = cmd + Email + "%";
+                request = cmd + Email + "%";
                 String licNum = m_dataBaseRef.getLicense();
                 if(licNum.Contains("Invalid")||licNum.Contains("XXXX")||(licNum.Contains("@")))
                 {
@@ -132,8 +132,8 @@ namespace PelneTra
                 }
                 // Email, updateCunter, userSwVersion and Serial; the server inserts the row, or
                 // updates it when this counter is newer.
-                kk += Email + "%" + updateCunter.ToString() + "%" + m_dataBaseRef.getVersion() + "%" + licNum;
-                m_sqlReqQueue.Enqueue(kk);
+                request += Email + "%" + updateCunter.ToString() + "%" + m_dataBaseRef.getVersion() + "%" + licNum;
+                m_sqlReqQueue.Enqueue(request);
             }
             catch (Exception exp)
             {
@@ -146,9 +146,9 @@ namespace PelneTra
         public void requestSerialType()
         {
             String cmd = "request Serial type%";
-            String kk = "";
-            kk = cmd + m_dataBaseRef.getLicense();
-            m_sqlReqQueue.Enqueue(kk);
+            String request = "";
+            request = cmd + m_dataBaseRef.getLicense();
+            m_sqlReqQueue.Enqueue(request);
         }
         public Boolean isInternetConnectionExist()
         {
@@ -170,7 +170,7 @@ namespace PelneTra
         public virtual void requestDefinitionsUpdate()
         {
             String cmd = "request Definitions Update%";
-            String kk = "";
+            String request = "";
             if(m_dataBaseRef.getUpdateCunter() == 0)
             {
                 updateAllGlobalData(m_dataBaseRef.getSystemEmail(), true);
@@ -190,23 +190,23 @@ namespace PelneTra
                 m_sqlTreadActive = false;
                 sendDataTask("sqlTask");
             }
-            kk = cmd + m_dataBaseRef.getSystemEmail();
-            m_sqlReqQueue.Enqueue(kk);
+            request = cmd + m_dataBaseRef.getSystemEmail();
+            m_sqlReqQueue.Enqueue(request);
         }
         
         public void sendMail(string usrEmail , string clientName, string subjet ,string Msg,List<string> attach = null)
         {
-            String hh = "send mail";
-            String qq = "";
-            qq = hh + "%" + usrEmail + "%" + clientName + "%" + subjet + "%" + Msg;
+            String cmd = "send mail";
+            String request = "";
+            request = cmd + "%" + usrEmail + "%" + clientName + "%" + subjet + "%" + Msg;
             if(attach != null)
             {
                 for(int i = 0;i < attach.Count;i++)
                 {
-                    qq = qq + "%" + attach[i];
+                    request = request + "%" + attach[i];
                 }
             }
-            m_server.HandleClientComm(qq);
+            m_server.HandleClientComm(request);
             
         }
         ////////////////////////////////////////////////////////Threading
@@ -336,8 +336,7 @@ namespace PelneTra
         }
         bool handleRcvdData(String retString, DateTime time)
         {
-            String serverData = retString;
-            List<string> values = new List<string>(serverData.Split(','));
+            List<string> values = new List<string>(retString.Split(','));
             String btnString = "";
             String email = "None";
             String user = "None";
@@ -438,7 +437,7 @@ namespace PelneTra
                                         break;
                                     }
                                 case "Serial":
-                                    m_serial = Convert.ToString(values[i].Substring(idx));
+                                    m_serial = values[i].Substring(idx);
                                     if (email.ToLower() == m_dataBaseRef.getSystemEmail().ToLower())
                                     {
                                         if (updateCunter >= m_dataBaseRef.getUpdateCunter())
