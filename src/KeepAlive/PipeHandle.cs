@@ -158,8 +158,8 @@ namespace KeepAlive
                 int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
                 // The path must contain ".exe", in any case. For "C:\Tools\App.exe": i=8, j=12,
                 // Substring(9,3) gives "App".
-                string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
-                List<Process> myproc = getProc(m_processName);
+                string processName = m_appToActivate.Substring(i + 1, j - i - 1);
+                List<Process> myproc = getProc(processName);
 
                 //check if another process already working if so kill current process
                 if (myproc.Count > 1)
@@ -193,13 +193,13 @@ namespace KeepAlive
             {
                 int i = m_appToActivate.LastIndexOf("\\");
                 int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
-                string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
+                string processName = m_appToActivate.Substring(i + 1, j - i - 1);
 
                 bool isConnected = false;
 
-                List<Process> myproc = getProc(m_processName);
+                List<Process> myproc = getProc(processName);
                 // This list includes the current process itself, which the kill below skips.
-                List<Process> m_MyProc = getProc(Process.GetCurrentProcess().ProcessName);                
+                List<Process> ownProc = getProc(Process.GetCurrentProcess().ProcessName);                
 
                 //select Active client/server connection
                 if (m_server)
@@ -214,12 +214,12 @@ namespace KeepAlive
                 }
 
                 //if there is lingering Current Process kill it
-                if (m_MyProc.Count > 1 && !isConnected)
+                if (ownProc.Count > 1 && !isConnected)
                 {
-                    for (int count = 0; count < m_MyProc.Count; count++)
+                    for (int count = 0; count < ownProc.Count; count++)
                     {
-                        if (m_MyProc[count].Id != Process.GetCurrentProcess().Id)
-                            m_MyProc[count].Kill();
+                        if (ownProc[count].Id != Process.GetCurrentProcess().Id)
+                            ownProc[count].Kill();
                     }
                 }
                 else
@@ -237,27 +237,27 @@ namespace KeepAlive
                     }
                     else
                     {
-                        ProcessStartInfo myProc = new ProcessStartInfo(m_appToActivate, "");
+                        ProcessStartInfo startInfo = new ProcessStartInfo(m_appToActivate, "");
                         if (!m_server)
                         {
-                            myProc.CreateNoWindow = true;
-                            myProc.WindowStyle = ProcessWindowStyle.Hidden;
+                            startInfo.CreateNoWindow = true;
+                            startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                             // UseShellExecute must be false for RedirectStandardOutput to be
                             // allowed.
-                            myProc.UseShellExecute = false;
-                            myProc.RedirectStandardOutput = true;
+                            startInfo.UseShellExecute = false;
+                            startInfo.RedirectStandardOutput = true;
                         }
                         else
                         {
-                            myProc.WindowStyle = ProcessWindowStyle.Normal;
-                            myProc.CreateNoWindow = false;
-                            myProc.UseShellExecute = true;
+                            startInfo.WindowStyle = ProcessWindowStyle.Normal;
+                            startInfo.CreateNoWindow = false;
+                            startInfo.UseShellExecute = true;
                         }
 
-                        Process started = Process.Start(myProc);
+                        Process started = Process.Start(startInfo);
                         // The redirected output is read and dropped, so a full pipe never blocks
                         // the child.
-                        if (myProc.RedirectStandardOutput)
+                        if (startInfo.RedirectStandardOutput)
                             started.BeginOutputReadLine();
                     }
                 }
@@ -275,8 +275,8 @@ namespace KeepAlive
                 Thread.Sleep(m_testTime);
                 int i = m_appToActivate.LastIndexOf("\\");
                 int j = m_appToActivate.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
-                string m_processName = m_appToActivate.Substring(i + 1, j - i - 1);
-                List<Process> myproc = getProc(m_processName);
+                string processName = m_appToActivate.Substring(i + 1, j - i - 1);
+                List<Process> myproc = getProc(processName);
 
                 //check if another process already working if so kill current process
                 if (myproc.Count > 1)
@@ -328,7 +328,7 @@ namespace KeepAlive
         {
             Process[] proc = Process.GetProcessesByName(procName);
             int sessionId = Process.GetCurrentProcess().SessionId;
-            List<Process> m_proc = new List<Process>();
+            List<Process> procList = new List<Process>();
             for (int i = 0; i < proc.Length; i++)
             {
                 // Only processes in this session count, so other users' copies are never touched.
@@ -337,16 +337,16 @@ namespace KeepAlive
                     try
                     {
                         if (!proc[i].HasExited)
-                            m_proc.Add(proc[i]);
+                            procList.Add(proc[i]);
                     }
                     catch (Exception)
                     {
                         // If HasExited cannot be read, the process is kept as still running.
-                        m_proc.Add(proc[i]);
+                        procList.Add(proc[i]);
                     }
                 }
             }
-            return (m_proc);
+            return (procList);
         }
     }
 
