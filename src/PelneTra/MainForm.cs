@@ -1067,7 +1067,7 @@ namespace PelneTra
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            KeepAlive.PipeHandle m_keepAlive = new KeepAlive.PipeHandle((m_DataBase.getApplicationDirectory() + "KeepAlive.exe"), 15000, 5 * 1000);
+            KeepAlive.PipeHandle keepAlive = new KeepAlive.PipeHandle((m_DataBase.getApplicationDirectory() + "KeepAlive.exe"), 15000, 5 * 1000);
 
             runKeepAliveBackup();
 
@@ -1552,7 +1552,7 @@ namespace PelneTra
                 // 300,000, so the first tick comes after 900,000 ms, at five minutes left. For
                 // 3,000 ms it returns 0 with stage NOTICE_END, so the single tick after 3,000 ms
                 // ends the session.
-                int notifyInterval = (int)initNotification((uint)alramClockInterval);
+                int notifyInterval = initNotification((uint)alramClockInterval);
 
                 if (alramClockInterval - notifyInterval > 0)
                 {
@@ -1999,7 +1999,7 @@ namespace PelneTra
                 // Homework sessions are timed from getcupponValue, not from the user's credit. The
                 // timer first fires at the notification point: for 20 minutes (1,200,000 ms)
                 // initNotification returns 300,000, so the first tick comes after 900,000 ms.
-                CreditClock.Interval = (int)(m_DataBase.getcupponValue() - initNotification((uint)m_DataBase.getcupponValue()));
+                CreditClock.Interval = m_DataBase.getcupponValue() - initNotification((uint)m_DataBase.getcupponValue());
                 CreditClock.Enabled = true;
                 m_groupBoxMsg.Visible = false;
             }
@@ -2140,7 +2140,7 @@ namespace PelneTra
 
         private void UserPassWord_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Return)
             {
                 if (m_AdminSettingReq)
                 {
