@@ -465,12 +465,10 @@ namespace PelneTra
 
         private void buttonUpdateLimits_Click(object sender, EventArgs e)
         {
-            // newDaiLimit holds the selected user index, which is passed as both index and lookup
-            // key.
-            uint newDaiLimit = (uint)comboBoxUsers.SelectedIndex;
-            SelectionTable.TimeSelect timSel = new SelectionTable.TimeSelect(DataBaseRef.getUserName(newDaiLimit),
-                                                                             newDaiLimit,
-                                                                             DataBaseRef.getUsrLimits((int)newDaiLimit),
+            uint usrIdx = (uint)comboBoxUsers.SelectedIndex;
+            SelectionTable.TimeSelect timSel = new SelectionTable.TimeSelect(DataBaseRef.getUserName(usrIdx),
+                                                                             usrIdx,
+                                                                             DataBaseRef.getUsrLimits((int)usrIdx),
                                                                              DataBaseRef.Names,
                                                                              this);
             timSel.Show();
@@ -516,7 +514,7 @@ namespace PelneTra
         private void buttonSetTimePerDay_Click(object sender, EventArgs e)
         {
              m_updateLimits.DataBaseRef = DataBaseRef;
-             m_updateLimits.updateNumeric((int)comboBoxUsers.SelectedIndex);
+             m_updateLimits.updateNumeric(comboBoxUsers.SelectedIndex);
              m_updateLimits.Show();
              // The child dialog is placed 20 pixels to the right of this form, top edges aligned.
              m_updateLimits.Location = new Point(this.Location.X + this.Width + 20, this.Location.Y);
@@ -526,7 +524,7 @@ namespace PelneTra
         private void button1_Click(object sender, EventArgs e)
         {
             m_useBonus.DataBaseRef = DataBaseRef;
-            m_useBonus.setUser((int)comboBoxUsers.SelectedIndex);
+            m_useBonus.setUser(comboBoxUsers.SelectedIndex);
             m_useBonus.Show();
             m_useBonus.TopMost = true;
             m_useBonus.Location = new Point(this.Location.X + this.Width + 20, this.Location.Y);
@@ -535,7 +533,7 @@ namespace PelneTra
         private void buttonSportDef_Click(object sender, EventArgs e)
         {
             m_sportDef.DataBaseRef = DataBaseRef; 
-            m_sportDef.setUser((int)comboBoxUsers.SelectedIndex);
+            m_sportDef.setUser(comboBoxUsers.SelectedIndex);
             m_sportDef.Show();
             m_sportDef.TopMost = true;
             m_sportDef.Location = new Point(this.Location.X + this.Width + 20, this.Location.Y);
@@ -598,7 +596,7 @@ namespace PelneTra
                 else
                     comboBoxComPort.Enabled = false;
 
-                DataBaseRef.setHwType((DataBase.HwType)comboBoxSensorType.SelectedIndex);
+                DataBaseRef.setHwType(newHwType);
                 // All three hardware states are cleared on every type change, not only the state
                 // of the old type.
                 DataBaseRef.setHwState(false, DataBase.HwType.eBlueTooth);
