@@ -133,8 +133,7 @@ namespace PelneTra
             m_LastReceiveTime = DateTime.Now; 
 
             // Parse input data
-            string s = indata;
-            List<string> tokens = new List<string>(s.Split(','));
+            List<string> tokens = new List<string>(indata.Split(','));
 
             // Stays 0 when the line has no Counter token, and that 0 is still passed to
             // setCounter.

@@ -18,9 +18,6 @@ namespace PelneTra
            // MailAddress throws on a null, empty or malformed address, and this happens outside
            // the try, so that error reaches the caller.
            MailAddress toAddr = new MailAddress(Data.EmailAdress, Data.ClientName);
-           string Subg = Data.Subject;
-
-           string Body = Data.Body;
             SmtpClient client;
             MailMessage message = null;
                 
@@ -37,8 +34,8 @@ namespace PelneTra
             };
 
             message = new MailMessage(frmAddr, toAddr);
-            message.Subject = Subg;
-            message.Body = Body;
+            message.Subject = Data.Subject;
+            message.Body = Data.Body;
             try
             {
                 client.Send(message);

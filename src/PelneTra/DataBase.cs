@@ -461,8 +461,6 @@ namespace PelneTra
         /// </summary>
         public string strConvert(string inputString)
         {
-            string convertdString = "";
-
             string orgstring = inputString;
             string hebTag = "_heb";
             if (inputString.Contains(hebTag))
@@ -539,9 +537,7 @@ namespace PelneTra
                 inputString = inputString + hebTag;
                 }
             }
-            convertdString = inputString;
-
-            return convertdString;
+            return inputString;
         }
 
         public bool UserInDayTimeLimits(int userId)
@@ -560,10 +556,10 @@ namespace PelneTra
             {
                 // Times become fractional hours. Example: 7:30 gives 7.5 and 23:59 gives about
                 // 23.983.
-                double limitStart = (double)(m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].StrtHr[i]) + ((double)m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].StrtMin[i]) / 60.0;
-                double limitEnd = (double)(m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].EndHr[i]) + ((double)m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].EndMin[i]) / 60.0;
+                double limitStart = m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].StrtHr[i] + m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].StrtMin[i] / 60.0;
+                double limitEnd = m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].EndHr[i] + m_GlobalData.UserData[userId].dailyData[(int)time.DayOfWeek].EndMin[i] / 60.0;
                 // Seconds are ignored, so an end of 23:59 still matches at 23:59:59.
-                double currTime = ((double)time.Hour) + ((double)time.Minute) / 60.0;
+                double currTime = time.Hour + time.Minute / 60.0;
 
                 // A window whose start and end are within 0.01 h (36 s) of each other counts as
                 // unset and matches nothing.
