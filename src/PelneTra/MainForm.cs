@@ -1764,7 +1764,12 @@ namespace PelneTra
                 // This is a guard against a tick that fires while more than five minutes remain.
                 // It only logs and returns, so the timer keeps its current interval and fires
                 // again. A homework session is timed from the coupon value, not the user's time.
-                if (m_MinimizeType != MinimizeType.MINIMIZE_HOMEORK && m_DataBase.getUserPotetialTime((uint)m_SelectedIndex) > 300_000)
+                // timer1_Tick charges the session once a second, so the time since its last
+                // charge (m_lastUpdateTime) is taken off here as well. The timers are not exact
+                // to the millisecond (under Mono this tick comes some 10 ms early) and the clock
+                // starts before the charging does, so a tick within a second of the five-minute
+                // point is on time.
+                if (m_MinimizeType != MinimizeType.MINIMIZE_HOMEORK && m_DataBase.getUserPotetialTime((uint)m_SelectedIndex) - (DateTime.Now.ToBinary() - m_lastUpdateTime) / 10000 > 300_000 + 1_000)
                 {
                     m_DataBase.handleException("Notification of end time was received to early !!, interval = " + CreditClock.Interval.ToString() + '\n');
                     return;
